@@ -86,7 +86,7 @@ public class FrmAddGadget : BaseForm
 
         // The layout is saved before the dashboard is told to show the new gadgets.
         Config.Dashboard.InstanceOf().SaveConfig();
-        if (gadgets.Count > 0) Actions.PerformAction(DashboardConstants.AddGadgetsModuleName, ActionsType.Init, this, new AddGadgetsEventArgs(gadgets));
+        if (gadgets.Count > 0) Actions.PerformAction("Dashboard.Modules.Dashboard", DashboardActionDefs.AddGadgetDefID, this, new AddGadgetsEventArgs(gadgets));
     }
 
     private PanelControl CreateGadgetWrapper(ModuleInfo gadget)
@@ -240,7 +240,7 @@ public class FrmAddGadget : BaseForm
         AutoScaleMode       = AutoScaleMode.Font;
         ClientSize          = new Size(645, 684);
         Controls.Add(ScrollableControlList);
-        Icon = (Icon)resources.GetObject("$this.Icon");
+        Icon = (System.Drawing.Icon)resources.GetObject("$this.Icon");
         Name = "FrmAddGadget";
         Text = "FrmAddGadget";
         ResumeLayout(false);
