@@ -137,7 +137,7 @@ namespace DevExpress.XtraEditors
         public AppearanceSettings Appearance { get; }
 
         /// <summary>By default the label grows to its text; None keeps the size it is given.</summary>
-        public new LabelAutoSizeMode AutoSizeMode
+        public LabelAutoSizeMode AutoSizeMode
         {
             get => autoSizeMode;
             set
