@@ -63,6 +63,15 @@ public abstract class BoardTest : IDisposable
         return form.Controls.OfType<CtrlDashboard>().Single();
     }
 
+    /// <summary>Closes the program and starts it again.</summary>
+    protected CtrlDashboard Restart()
+    {
+        forms.ForEach(form => form.Dispose());
+        forms.Clear();
+        Config.Dashboard.InstanceOf().LoadConfig();
+        return Start();
+    }
+
     protected T Show<T>(T form) where T : Form
     {
         forms.Add(form);
@@ -91,15 +100,15 @@ public abstract class BoardTest : IDisposable
 
     protected static void Click(CtrlGadgetContainer frame, string icon) => Call(Field<PictureBox>(frame, icon), "OnClick", EventArgs.Empty);
 
-    /// <summary>Drags the frame over the board to a point of the board and drops it there.</summary>
-    protected static void Drag(CtrlDashboard dashboard, CtrlGadgetContainer frame, int x, int y)
+    /// <summary>Drags the frame over the board to a point of the board and, unless told not to, drops it there.</summary>
+    protected static void Drag(CtrlDashboard dashboard, CtrlGadgetContainer frame, int x, int y, bool drop = true)
     {
         var board = Board(dashboard);
         var screen = board.PointToScreen(new System.Drawing.Point(x, y));
         var args = new DragEventArgs(new DataObject(frame), 0, screen.X, screen.Y, DragDropEffects.Move, DragDropEffects.None);
         Call(board, "OnDragEnter", args);
         Call(board, "OnDragOver", args);
-        Call(board, "OnDragDrop", args);
+        if (drop) Call(board, "OnDragDrop", args);
     }
 
     protected static T Field<T>(object target, string name)
