@@ -62,8 +62,9 @@ public abstract class TextGadget : IGadgetControl
         editor.Visible = okButton.Visible = false;
         view.Visible = true;
         view.Text = text;
-        int lines = text.Split('\n').Length;
-        SetBodyHeight(view.Padding.Vertical + Math.Max(3, lines) * view.Font.Height + 6);
+        // At least three lines, and room for the frame's border below the body.
+        int lines = Math.Max(3, text.Split('\n').Length);
+        SetBodyHeight(view.Padding.Vertical + lines * TextRenderer.MeasureText("X", view.Font).Height + 10);
     }
 
     private void SetBodyHeight(int height)
