@@ -140,15 +140,22 @@ public class ConfigureTests : BoardTest
 {
     private static TextBox Editor(CtrlGadgetContainer frame) => frame.Gadget.Controls.OfType<TextBox>().Single();
 
-    [Fact]
-    public void AChangedConfigIsSavedAndAppliedAtTheNextStart()
+    /// <summary>Starts with one saved gadget and opens its config from its frame in edit mode.</summary>
+    private CtrlGadgetContainer OpenConfig(string config)
     {
-        SaveLayout(new[] { Unit(Notes, "old") });
+        SaveLayout(new[] { Unit(Notes, config) });
         var dashboard = Start();
         ClickEdit(dashboard);
         CtrlGadgetContainer frame = Frames(dashboard).Single();
-
         Click(frame, "configPictureBox");
+        return frame;
+    }
+
+    [Fact]
+    public void AChangedConfigIsSavedAndAppliedAtTheNextStart()
+    {
+        CtrlGadgetContainer frame = OpenConfig("old");
+
         Assert.Equal("old", Editor(frame).Text);
         Editor(frame).Text = "new";
         frame.Gadget.Controls.OfType<Button>().Single().PerformClick();
@@ -160,11 +167,7 @@ public class ConfigureTests : BoardTest
     [Fact]
     public void OpeningTheConfigAgainKeepsWhatIsBeingWritten()
     {
-        SaveLayout(new[] { Unit(Notes, "old") });
-        var dashboard = Start();
-        ClickEdit(dashboard);
-        CtrlGadgetContainer frame = Frames(dashboard).Single();
-        Click(frame, "configPictureBox");
+        CtrlGadgetContainer frame = OpenConfig("old");
         Editor(frame).Text = "half written";
 
         Click(frame, "configPictureBox");
