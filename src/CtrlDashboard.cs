@@ -472,7 +472,7 @@ namespace PELDEBEX.Client.Dashboard
                 }
 
                 //计算最后边 因为上面最后的条件是不包含的
-                if (index == this._gadgets.Count - 1 && newPoint.X > end + _lastGadgetWidth * 2 / 3)
+                if (index == this._gadgets.Count - 1 && newPoint.X > end + _lastGadgetWidth * (1 - overRate))
                 {
                     moveAction.IfNewColumn = true;
                     moveAction.Column = index + 1;
