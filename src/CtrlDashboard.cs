@@ -747,6 +747,7 @@ namespace PELDEBEX.Client.Dashboard
             this.RemoveEmptyColumn();
 
             this.scrollableControl.Controls.Remove((CtrlGadgetContainer)sender);
+            ((CtrlGadgetContainer)sender).Dispose();
 
             this.UpdateLayout();
 

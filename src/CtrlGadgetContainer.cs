@@ -134,8 +134,8 @@ namespace PELDEBEX.Client.Dashboard
             dragCursor = CursorLib.DrawCursor(Cursor.Current, e.Location, this, 0.5f);
             dragScreenCursor = CursorLib.DrawCursor(Cursors.No, e.Location, this, 0.5f);
 
-            // DoDragDrop blocks until the drop ends, so the finally block restores the cursor even
-            // if the drag throws.
+            // DoDragDrop blocks until the drop ends, so the finally block restores the cursor and
+            // frees both drag cursors even if the drag throws.
             prevCursor = Cursor.Current;
             try
             {
@@ -145,6 +145,8 @@ namespace PELDEBEX.Client.Dashboard
             finally
             {
                 Cursor.Current = prevCursor;
+                dragCursor.Dispose();
+                dragScreenCursor.Dispose();
             }
         }
 

@@ -692,6 +692,7 @@ namespace PELDEBEX.Client.Dashboard
             col.RemoveAt(index.Row);
             CleanEmptyColumns();
             m_pnlMain.Controls.Remove((ctrlGadgetContainer)sender);
+            ((ctrlGadgetContainer)sender).Dispose();
             RefreshGadgets();
             SaveGadgets();
         }

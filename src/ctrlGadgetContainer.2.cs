@@ -280,12 +280,14 @@ namespace PELDEBEX.Client.Dashboard
             {
                 Cursor.Current = m_dragCursor;
                 // DoDragDrop blocks until the drop finishes or is cancelled; the finally block
-                // then restores the cursor even if the drag throws.
+                // then restores the cursor and frees both drag cursors even if the drag throws.
                 this.DoDragDrop(this, DragDropEffects.Move);
             }
             finally
             {
                 Cursor.Current = m_defaultCursor;
+                m_dragCursor.Dispose();
+                m_dragCursorDeny.Dispose();
             }
         }
 
