@@ -178,8 +178,8 @@ namespace PELDEBEX.Client.Dashboard
             myGadget.Dock = DockStyle.Fill;
             m_pnlBody.Controls.Add(myGadget);
 
-            myGadget.ConfigChanged += m_myGadget_ConfigChanged;
-            myGadget.HeightChanged += m_myGadget_BodyHeightChanged;
+            myGadget.ConfigChanged += myGadget_ConfigChanged;
+            myGadget.HeightChanged += myGadget_HeightChanged;
         }
 
         private string GetGadgetHeaderText(IGadgetControl control)
@@ -202,7 +202,7 @@ namespace PELDEBEX.Client.Dashboard
             return LanguageService.GetString(title, nameOfItem);
         }
 
-        private void m_myGadget_BodyHeightChanged(object sender, int value)
+        private void myGadget_HeightChanged(object sender, int value)
         {
             // Keeps the container sized as header plus new body height, then forwards the widget
             // as sender rather than this container.
@@ -212,7 +212,7 @@ namespace PELDEBEX.Client.Dashboard
             HeightChanged?.Invoke(sender, value);
         }
 
-        private void m_myGadget_ConfigChanged(object sender, string arg)
+        private void myGadget_ConfigChanged(object sender, string arg)
         {
             ConfigChanged?.Invoke(sender, arg);
         }
