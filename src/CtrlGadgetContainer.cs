@@ -166,10 +166,7 @@ namespace PELDEBEX.Client.Dashboard
             myGadget = gadget;
             // Container height is header plus widget body: with the 26-pixel header and a
             // 300-pixel widget, the tile becomes 326 high.
-            var bodyHeight = myGadget.Height;
-            var containerHeight = m_pnlHeader.Height + bodyHeight;
-
-            Height = containerHeight;
+            Height = m_pnlHeader.Height + myGadget.Height;
 
             titleLabel.Text = GetGadgetHeaderText(gadget);
 
@@ -206,8 +203,7 @@ namespace PELDEBEX.Client.Dashboard
         {
             // Keeps the container sized as header plus new body height, then forwards the widget
             // as sender rather than this container.
-            var containerHeight = m_pnlHeader.Height + value;
-            Height = containerHeight;
+            Height = m_pnlHeader.Height + value;
 
             HeightChanged?.Invoke(sender, value);
         }
