@@ -389,15 +389,15 @@ namespace PELDEBEX.Client.Dashboard
                 }
                 else
                 {
-                    TimeSpan ts_4 = DateTime.UtcNow.Subtract(this._overRangeBeginTime);
+                    TimeSpan overRangeTime = DateTime.UtcNow.Subtract(this._overRangeBeginTime);
 
                     // The elapsed-time checks compare against zero, so scrolling happens on every
                     // drag-over event while inside the band.
-                    if (ts_4.TotalMilliseconds >= 0 && this.scrollableControl.AutoScrollPosition.Y != 0)
+                    if (overRangeTime.TotalMilliseconds >= 0 && this.scrollableControl.AutoScrollPosition.Y != 0)
                     {
-                        TimeSpan ts = currentTime.Subtract(this._overRangeMoveUpTime);
+                        TimeSpan sinceLastScroll = currentTime.Subtract(this._overRangeMoveUpTime);
 
-                        if (ts.TotalMilliseconds >= 0)
+                        if (sinceLastScroll.TotalMilliseconds >= 0)
                         {
                             // Clamped at 0 so the scroll value never goes negative.
                             this.scrollableControl.VerticalScroll.Value = this.scrollableControl.VerticalScroll.Value - this.scrollableControl.VerticalScroll.SmallChange >= 0 ? this.scrollableControl.VerticalScroll.Value - this.scrollableControl.VerticalScroll.SmallChange : 0;
@@ -415,13 +415,13 @@ namespace PELDEBEX.Client.Dashboard
                 }
                 else
                 {
-                    TimeSpan ts_4 = DateTime.UtcNow.Subtract(this._overRangeBeginTime);
+                    TimeSpan overRangeTime = DateTime.UtcNow.Subtract(this._overRangeBeginTime);
                     // AutoScrollPosition.Y is zero or negative; scrolling stops once it reaches
                     // client height minus Maximum.
-                    if (ts_4.TotalMilliseconds >= 0 && this.scrollableControl.AutoScrollPosition.Y > this.scrollableControl.ClientSize.Height - this.scrollableControl.VerticalScroll.Maximum)
+                    if (overRangeTime.TotalMilliseconds >= 0 && this.scrollableControl.AutoScrollPosition.Y > this.scrollableControl.ClientSize.Height - this.scrollableControl.VerticalScroll.Maximum)
                     {
-                        TimeSpan ts = currentTime.Subtract( this._overRangeMoveDownTime );
-                        if (ts.TotalMilliseconds >= 0)
+                        TimeSpan sinceLastScroll = currentTime.Subtract( this._overRangeMoveDownTime );
+                        if (sinceLastScroll.TotalMilliseconds >= 0)
                         {
                             // Clamped at Maximum.
                             this.scrollableControl.VerticalScroll.Value = this.scrollableControl.VerticalScroll.Value + this.scrollableControl.VerticalScroll.SmallChange <= this.scrollableControl.VerticalScroll.Maximum ? this.scrollableControl.VerticalScroll.Value + this.scrollableControl.VerticalScroll.SmallChange : this.scrollableControl.VerticalScroll.Maximum;
