@@ -271,25 +271,25 @@ namespace PELDEBEX.Client.Dashboard
                 {
                     foreach (GadgetObj g in gs)
                     {
-                        CtrlGadgetContainer gadget = new CtrlGadgetContainer();
+                        CtrlGadgetContainer container = new CtrlGadgetContainer();
 
-                        gadget.Location = location;
-                        gadget.Width = gadgetWidth;
-                        gadget.SetGadget(g.Gadget);
-                        gadget.IsEditMode = this._isEditMode;
+                        container.Location = location;
+                        container.Width = gadgetWidth;
+                        container.SetGadget(g.Gadget);
+                        container.IsEditMode = this._isEditMode;
 
-                        this.scrollableControl.Controls.Add( gadget );
+                        this.scrollableControl.Controls.Add( container );
 
-                        gadget.ConfigClicked += this.OnGadgetConfigClicked;
-                        gadget.DeleteClicked += this.OnGadgetDeleteClicked;
-                        gadget.ConfigChanged += this.OnGadgetConfigChanged;
-                        gadget.HeightChanged += this.OnGadgetHeightChanged;
+                        container.ConfigClicked += this.OnGadgetConfigClicked;
+                        container.DeleteClicked += this.OnGadgetDeleteClicked;
+                        container.ConfigChanged += this.OnGadgetConfigChanged;
+                        container.HeightChanged += this.OnGadgetHeightChanged;
 
                         // Links the data entry to its container; GetIndex, IsEditMode and layout
                         // all depend on this being set.
-                        g.Container = gadget;
+                        g.Container = container;
 
-                        location.Y = gadget.Location.Y + gadget.Height + 20;
+                        location.Y = container.Location.Y + container.Height + 20;
                     }
 
                     location.X += (gadgetWidth + 20);
@@ -640,22 +640,22 @@ namespace PELDEBEX.Client.Dashboard
                         gadgets = this._gadgets[count];
                     }
 
-                    CtrlGadgetContainer gadget = new CtrlGadgetContainer();
+                    CtrlGadgetContainer container = new CtrlGadgetContainer();
                     // Each gadget is placed under the current last gadget of its column, or at the
                     // top margin when the column is empty; UpdateLayout then reflows everything.
-                    gadget.Location = new Point(20 - this.scrollableControl.HorizontalScroll.Value + (this._lastGadgetWidth + 20) * count, gadgets.Count == 0 ? 20 - this.scrollableControl.VerticalScroll.Value : gadgets[gadgets.Count - 1].Container.Location.Y + gadgets[gadgets.Count - 1].Container.Height + 20);
-                    gadget.Width = this._lastGadgetWidth;
-                    gadget.SetGadget( (IGadgetControl)module );
-                    gadget.IsEditMode = this._isEditMode;
+                    container.Location = new Point(20 - this.scrollableControl.HorizontalScroll.Value + (this._lastGadgetWidth + 20) * count, gadgets.Count == 0 ? 20 - this.scrollableControl.VerticalScroll.Value : gadgets[gadgets.Count - 1].Container.Location.Y + gadgets[gadgets.Count - 1].Container.Height + 20);
+                    container.Width = this._lastGadgetWidth;
+                    container.SetGadget( (IGadgetControl)module );
+                    container.IsEditMode = this._isEditMode;
 
-                    this.scrollableControl.Controls.Add( gadget );
+                    this.scrollableControl.Controls.Add( container );
 
-                    gadget.ConfigClicked += this.OnGadgetConfigClicked;
-                    gadget.DeleteClicked += this.OnGadgetDeleteClicked;
-                    gadget.ConfigChanged += this.OnGadgetConfigChanged;
-                    gadget.HeightChanged += this.OnGadgetHeightChanged;
+                    container.ConfigClicked += this.OnGadgetConfigClicked;
+                    container.DeleteClicked += this.OnGadgetDeleteClicked;
+                    container.ConfigChanged += this.OnGadgetConfigChanged;
+                    container.HeightChanged += this.OnGadgetHeightChanged;
 
-                    gadgets.Add( new GadgetObj( gadget, (IGadgetControl)module, null ) );
+                    gadgets.Add( new GadgetObj( container, (IGadgetControl)module, null ) );
 
                     count++;
                 }
