@@ -685,12 +685,10 @@ namespace PELDEBEX.Client.Dashboard
 
                     foreach (GadgetObj gadget in column)
                     {
-                        ModuleInfo mi = ((IModule)gadget.Gadget).ModuleInfo;
                         // The saved entry pairs the module name with its last known config string,
                         // which is null for gadgets added through LoadGadgets until their config
                         // changes.
-                        GadgetUnit gu = new GadgetUnit( mi.Name, gadget.GadgetConfig );
-                        col.Add( gu );
+                        col.Add( new GadgetUnit( gadget.Gadget.ModuleInfo.Name, gadget.GadgetConfig ) );
                     }
                 }
 
@@ -768,7 +766,7 @@ namespace PELDEBEX.Client.Dashboard
                 {
                     // Matches by reference on the gadget instance; only the first match in each
                     // column is updated.
-                    if ((object)gadget.Gadget == sender)
+                    if (gadget.Gadget == sender)
                     {
                         gadget.GadgetConfig = e;
                         break;
