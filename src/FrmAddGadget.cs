@@ -95,7 +95,7 @@ public class FrmAddGadget : BaseForm
         var title = new LabelControl();
         var details = new MemoEdit();
         var checkBox = new CheckButton();
-        var portlet = new PictureBox
+        var picture = new PictureBox
         {
             Image    = CreateSmallImage(gadget.GadgetImage),
             Location = new Point(29, 25),
@@ -123,7 +123,7 @@ public class FrmAddGadget : BaseForm
         panel.Controls.Add(title);
         panel.Controls.Add(details);
         panel.Controls.Add(checkBox);
-        panel.Controls.Add(portlet);
+        panel.Controls.Add(picture);
         panel.Location              = new Point(12, 12);
         panel.LookAndFeel.Style     = LookAndFeelStyle.UltraFlat;
         panel.LookAndFeel.UseDefaultLookAndFeel = false;
@@ -173,10 +173,9 @@ public class FrmAddGadget : BaseForm
     {
         var     checkBox = (CheckButton)sender;
         var     panel    = checkBox.Parent;
-        ModuleInfo gadget;
 
         // Each panel's Tag holds its gadget, which is how a toggle finds the gadget it belongs to.
-        gadget = (ModuleInfo)panel.Tag;
+        var gadget = (ModuleInfo)panel.Tag;
         if (checkBox.Checked)
         {
             checkBox.Text = LanguageService.GetString(StringLiterals.Selected);
