@@ -173,8 +173,6 @@ namespace PELDEBEX.Client.Dashboard
 
         private Image GetImage(String resource)
         {
-            Image result = null;
-
             // A null or empty name, a missing resource or an unreadable image all fall back to the
             // default icon. A missing resource makes the Bitmap constructor throw, and that error
             // is logged.
@@ -184,7 +182,7 @@ namespace PELDEBEX.Client.Dashboard
                 {
                     System.IO.Stream stream = Assembly.GetAssembly(typeof(PELDEBEX.Client.Icon.ControlIconList)).GetManifestResourceStream(resource);
 
-                    return (result = new Bitmap(stream));
+                    return new Bitmap(stream);
                 }
                 catch (Exception x)
                 {
